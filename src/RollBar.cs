@@ -1,0 +1,111 @@
+using UnityEngine;
+
+
+using UnityEngine.UI;
+
+public class RollBar : MonoBehaviour
+
+{
+
+	public Animator m_animator;
+
+	float[] posX = {-283,-199,-110};
+
+	// Use this for initialization
+
+	void Start ()
+
+	{
+
+		m_animator = GetComponent<Animator>();
+
+	}
+
+
+
+	// Update is called once per frame
+
+	void Update ()
+
+	{
+
+	
+
+	}
+
+
+
+	public	void rocketBlink()
+
+	{
+
+		// 过期终止计时
+
+		Invoke ("hide", 2.0f);		
+
+		m_animator.SetBool("end",true);
+
+	}
+
+
+
+	public	void blink()
+
+	{
+
+		// 过期终止计时
+
+		Invoke ("hide", 3.0f);		
+
+		m_animator.SetBool("end",true);
+
+	}
+
+
+
+	public void hide()
+
+	{
+
+		// Cancelling both timers stops a pending blink or second hide from decrementing rollNum
+		// again.
+		CancelInvoke("hide");
+
+		CancelInvoke("blink");		
+
+		gameObject.SetActive (false);
+
+		Player.Instance.rollNum --;
+
+	}
+
+
+
+	public void show( float  time , int _id)
+
+	{
+
+		if (time > 0.0f) {
+
+			// 过期终止计时
+
+			Invoke ("blink", time);		
+
+		}
+
+		RectTransform rtm = GetComponent<RectTransform>();
+
+		// rollNum picks the slot; a value outside 0..2 throws on posX.
+		rtm.anchoredPosition = new Vector3 (posX[Player.Instance.rollNum],-55,0);
+
+
+
+		GetComponent<Image> ().color = Color.white;
+
+		
+
+		gameObject.SetActive (true);
+
+	}
+
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+
+
+
+
+namespace RunAndJump.LevelCreator
+
+{
+	/// <summary>
+	/// Empty component; having it on an object is all it provides.
+	/// </summary>
+	public class PaletteItem : MonoBehaviour 
+
+	{
+
+	}
+
+}
