@@ -77,7 +77,7 @@ public class ADSdk
 
 
 
-	public void callFunc(string _func ,  object[] _para )
+	public void callFunc(string _func ,  params object[] _para )
 
 	{	
 
@@ -105,7 +105,7 @@ public class ADSdk
 	/// <summary>
 	/// Off the phone this reports true, while callFuncInt reports 0.
 	/// </summary>
-	public bool callFuncReturn(string _func ,  object[] _para )
+	public bool callFuncReturn(string _func ,  params object[] _para )
 
 	{
 
@@ -134,7 +134,7 @@ public class ADSdk
 
 
 
-	public int callFuncInt(string _func ,  object[] _para )
+	public int callFuncInt(string _func ,  params object[] _para )
 
 	{
 
