@@ -364,16 +364,16 @@ namespace UnityEngine
         public static IEnumerable<GameObject> Objects => objects.Where(o => o.activeInHierarchy);
         public static IReadOnlyList<string> Labels => labels;
 
-        /// <summary>A fresh start: every object is gone, time starts again, preferences read from dataPath.</summary>
+        /// <summary>A fresh start: every object is gone (no messages are sent), time starts again, preferences read from dataPath.</summary>
         public static void Reset(string dataPath)
         {
-            foreach (var o in objects.ToArray()) if (o.transform.parent == null) DestroyNow(o);
+            Application.persistentDataPath = dataPath;
+            foreach (var o in objects.ToArray()) Mark(o);
             objects.Clear(); behaviours.Clear(); colliders.Clear(); bodies.Clear(); invokes.Clear(); routines.Clear();
             timedDestroys.Clear(); destroyQueue.Clear(); labels.Clear(); Input.down.Clear(); Resources.cache.Clear();
             SceneManagement.SceneManager.Reset();
             Time.time = Time.realtimeSinceStartup = fixedTime = 0;
             Time.timeScale = 1;
-            Application.persistentDataPath = dataPath;
         }
 
         public static void Run(float seconds)
