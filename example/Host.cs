@@ -94,10 +94,14 @@ public static class Host
         return "";
     }
 
+    /// <summary>An object of the scene by name, active first, else hidden, as a button's argument may be.</summary>
+    static GameObject Named(string name) => GameObject.Find(name) ?? Engine.All.FirstOrDefault(o => o.name == name)
+        ?? throw new ArgumentException("no object " + name);
+
     static object Arg(Type type, string word)
     {
-        if (type == typeof(GameObject)) return Find(word);
-        if (typeof(Component).IsAssignableFrom(type)) return Engine.Objects.First(o => o.name == word).GetComponent(type);
+        if (type == typeof(GameObject)) return Named(word);
+        if (typeof(Component).IsAssignableFrom(type)) return Named(word).GetComponent(type);
         if (type == typeof(Sprite)) return new Sprite { name = word };
         return Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }

@@ -121,7 +121,7 @@ public static class Scenes
         ui.giftLayer = Add<GiftLayer>("GiftLayer", camera.transform, false).gameObject;
         ui.pauseLayer = Add<PauseLayer>("PauseLayer", camera.transform, false).gameObject;
         ui.buyLayer = Add<ShopLayer>("ShopLayer", camera.transform, false).gameObject;
-        var warn = Obj("warn", camera.transform, false);
+        var warn = Obj("warn", camera.transform); // stands for the warning prefab: its clones must be active
         warn.AddComponent<Image>();
         warn.AddComponent<Warning>();
         ui.warn = warn;
@@ -134,6 +134,7 @@ public static class Scenes
         }).ToArray();
         var touch = Obj("touchPanle", camera.transform);
         var bgs = Enumerable.Range(1, 3).Select(i => Piece("BG" + i, BgLength)).ToArray();
+        foreach (var bg in bgs) bg.SetActive(false); // Player.Start shows the mission's one
         ui.players = Enumerable.Range(0, 3).Select(i => Bike(i, ui, touch, bgs)).ToArray();
         Fill(ui);
     }

@@ -43,7 +43,7 @@ public class SQLiteDemo : MonoBehaviour
 
 		SqliteDataReader reader = sql.ReadFullTable("TaskInfo");
 
-		// Each row appends ID, Name and AddUp with no separator, and the label shows the combined
+		// Each row appends ID, Type and AddUp with no separator, and the label shows the combined
 		// text.
 		while(reader.Read())
 
@@ -51,7 +51,7 @@ public class SQLiteDemo : MonoBehaviour
 
 			logStr += reader.GetInt32(reader.GetOrdinal("ID"));
 
-			logStr += reader.GetString(reader.GetOrdinal("Name"));
+			logStr += reader.GetInt32(reader.GetOrdinal("Type"));
 
 			logStr += reader.GetBoolean(reader.GetOrdinal("AddUp"));	
 
@@ -59,7 +59,7 @@ public class SQLiteDemo : MonoBehaviour
 
 			Debug.Log( reader.GetInt32( reader.GetOrdinal("ID")) );
 
-			Debug.Log( reader.GetString( reader.GetOrdinal("Name")) );
+			Debug.Log( reader.GetInt32( reader.GetOrdinal("Type")) );
 
 			Debug.Log( reader.GetBoolean( reader.GetOrdinal("AddUp")) );
 

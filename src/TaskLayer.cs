@@ -54,7 +54,7 @@ public class TaskLayer : MonoBehaviour
         }
         finishedSp.SetActive(_allHaveGot);
         //tasks prise
-        if (Global.In().prise > 50)
+        if (Global.In().prise >= 50)
         {
             coinSp.gameObject.SetActive(false);
             priseNum.text = "x5";

@@ -70,7 +70,14 @@ namespace UnityEngine
             else if (was && !activeInHierarchy) Engine.Deactivate(this);
         }
 
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.activeInHierarchy);
+        /// <summary>An active object by name, or by a path of names such as "PropSetting/btn1".</summary>
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => !o.destroyed && o.activeInHierarchy && Named(o.transform, name));
+        static bool Named(Transform t, string path)
+        {
+            int slash = path.LastIndexOf('/');
+            if (slash < 0) return t.name == path;
+            return t.name == path.Substring(slash + 1) && t.parent != null && Named(t.parent, path.Substring(0, slash));
+        }
 
         internal void Attach(Component c)
         {
@@ -362,6 +369,7 @@ namespace UnityEngine
         static float fixedTime;
 
         public static IEnumerable<GameObject> Objects => objects.Where(o => o.activeInHierarchy);
+        public static IEnumerable<GameObject> All => objects;
         public static IReadOnlyList<string> Labels => labels;
 
         /// <summary>A fresh start: every object is gone (no messages are sent), time starts again, preferences read from dataPath.</summary>
