@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -287,7 +288,7 @@ public class MenuTests : GameTest
         PlayerPrefs.SetInt("goldNum", 100);
         Start();
         Assert.False(Menu.inputSetting.activeSelf);
-        var modify = Menu.inputSetting.transform.GetChild(0).GetComponent<ModifyGold>();
+        var modify = Engine.All.First(o => o.name == "ModifyGold").GetComponent<ModifyGold>();
         modify._gold.text = "12345";
         modify.modifyGold();
         modify._diamond.text = "77";

@@ -22,7 +22,6 @@ namespace UnityEngine
         internal Object Copy() => (Object)MemberwiseClone();
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
-        public static Object Instantiate(Object original) => Engine.Clone(original);
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t)
         {
@@ -112,7 +111,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string t) => gameObject.tag == t;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(System.Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     }
 
@@ -165,8 +163,6 @@ namespace UnityEngine
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -228,7 +224,6 @@ namespace UnityEngine
         internal bool done;
         public virtual bool isDone => done;
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 
     /// <summary>Done on the frame after it was asked for, as an asynchronous load is.</summary>
@@ -263,7 +258,7 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {

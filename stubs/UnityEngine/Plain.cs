@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled = true;
-        public Material material;
         Vector3 size;
         public Bounds bounds { get => new Bounds(transform.position, size); set => size = value.size; }
     }
@@ -51,9 +49,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetBool(string name, bool value) => values[name] = value;
-        public bool GetBool(string name) => values.TryGetValue(name, out var v) && (bool)v;
         public void SetFloat(string name, float value) => values[name] = value;
-        public float GetFloat(string name) => values.TryGetValue(name, out var v) ? (float)v : 0;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;
     }
 
