@@ -13,8 +13,21 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Directory.CreateDirectory(Dir);
-        typeof(Global).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FreshGlobal();
         Engine.Reset(Dir);
+    }
+
+    /// <summary>Global as a new app process has it, before its first In().</summary>
+    protected static void FreshGlobal() => typeof(Global).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+    /// <summary>What the action prints: Debug.Log and the phone's calls ("phone: name(args)").</summary>
+    protected static string Phone(Action action)
+    {
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(console); }
+        return log.ToString();
     }
 
     /// <summary>The app start as the example runs it.</summary>

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,17 +13,8 @@ public class MenuTests : GameTest
     /// <summary>The app started again on the same save data, with a fresh Global.</summary>
     void Restart()
     {
-        typeof(Global).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FreshGlobal();
         Start();
-    }
-
-    static string Phone(Action action)
-    {
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try { action(); } finally { Console.SetOut(console); }
-        return log.ToString();
     }
 
     static Global G => Global.In();

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,15 +8,6 @@ public class OverTests : GameTest
 {
     static bool On(string name) => GameObject.Find(name) != null;
     static GameScene Ui => Player.Instance.m_uiLayer;
-
-    static string Phone(Action action)
-    {
-        var w = new StringWriter();
-        var o = Console.Out;
-        Console.SetOut(w);
-        try { action(); } finally { Console.SetOut(o); }
-        return w.ToString();
-    }
 
     /// <summary>Saved progress past the tutorials, start from the menu, ride 2 s.</summary>
     void Ride()
@@ -282,7 +271,7 @@ public class OverTests : GameTest
         if (sameDay) // an earlier start today
         {
             Launch();
-            typeof(Global).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            FreshGlobal();
         }
         PlayerPrefs.SetInt("vedioPlayTimes", 5);
         PlayerPrefs.SetInt("maxScore", 999999);

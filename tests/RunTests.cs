@@ -333,7 +333,7 @@ public class RunTests : GameTest
         Assert.Equal(4, Engine.Objects.Count(o => o.GetComponent<TaskBox>() != null && o.transform.parent == Ui.transform));
         Assert.Equal(all ? 2 : 1, g.unlockLevel);
         Assert.Equal(all ? 5000 : 0, g.goldNum);
-        typeof(Global).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        FreshGlobal();
         g = Global.In();
         g.readTasks();
         Assert.Equal(new[] { 3000, 10, 6, 40000 }, g.DailyTask.Skip(1).Concat(g.LevelTask.Skip(4).Take(2)).Select(t => t.savedNum));

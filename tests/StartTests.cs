@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,17 +27,8 @@ public class StartTests : GameTest
 
     void Restart()
     {
-        typeof(Global).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FreshGlobal();
         Launch();
-    }
-
-    static string Log(Action action)
-    {
-        var old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { action(); } finally { Console.SetOut(old); }
-        return w.ToString();
     }
 
     static int Shown(string name) => int.Parse(Regex.Match(Exec("screen"), "(?m)^" + name + ": (-?\\d+)").Groups[1].Value);
@@ -100,13 +89,13 @@ public class StartTests : GameTest
         float start = Time.time;
         Assert.Equal(online + 2, PlayerPrefs.GetInt("onLineTime"));
         var bar = GameObject.Find("progressBar").GetComponent<Slider>();
-        var log = Log(() => { while (bar.value == 0) Engine.Frame(); });
+        var log = Phone(() => { while (bar.value == 0) Engine.Frame(); });
         Assert.True(Time.time - start >= 0.6f);
         Assert.Equal(0.45f, bar.value, 3);
         Assert.DoesNotContain("hideNativeAd", log);
-        log = Log(() => Engine.Frame());
+        log = Phone(() => Engine.Frame());
         Assert.Equal(0.9f, bar.value, 3);
-        log += Log(() => Engine.Run(1));
+        log += Phone(() => Engine.Run(1));
         Assert.Single(Regex.Matches(log, "phone: hideNativeAd"));
         Assert.NotNull(GameObject.Find("touchPanle"));
     }
@@ -191,7 +180,7 @@ public class StartTests : GameTest
     public void J34_WheelLogsWhatItTouches()
     {
         Ride();
-        Assert.Contains("wheel plane", Log(() => Exec("run 5")));
+        Assert.Contains("wheel plane", Phone(() => Exec("run 5")));
     }
 
     [Fact]
