@@ -216,7 +216,13 @@ public static class Scenes
         return null;
     }
 
-    /// <summary>A road piece: its plane is RoadLength long, with a collider tagged Road whose top is at y = 0, and a row of coins.</summary>
+    /// <summary>
+    /// A road piece: its plane is RoadLength long, with a collider tagged Road whose top is at y = 0, a bronze, a silver and a
+    /// gold coin (each with its upgraded style), and what a ride meets, spread over pieces 1 to 3 by their number: a rocket at
+    /// the start of piece 1 (behind the rider on the first one), a score item and a spring (1); a magnet, a shield, an
+    /// obstacle that it sweeps away and a time prop (2); a missile prop, an obstacle to jump that a rocket may not land on,
+    /// a bus to jump on whose roof is hit from behind, and a random prop (3).
+    /// </summary>
     static GameObject Road(int number)
     {
         var road = Obj("Road" + number);
@@ -231,8 +237,49 @@ public static class Scenes
         {
             var coin = Item<Coin>("coin", "coin", road.transform);
             coin.transform.localPosition = new Vector3(10 + 2 * i, 1, 0);
+            coin._coinType = coin._type = (global::Coin.CoinType)i;
+        }
+        var t = road.transform;
+        switch (number)
+        {
+            case 1:
+                At(Item<Prop>("rocket", "prop", t), -18)._type = global::Prop.PropType.kRocket;
+                At(Item<Score>("score", "Score", t), 3);
+                At(Item<BoxCollider>("spring", "Spring", t), 17);
+                break;
+            case 2:
+                At(Item<Prop>("magnet", "prop", t), -12)._type = global::Prop.PropType.kMagnent;
+                At(Item<Prop>("shield", "prop", t), 0)._type = global::Prop.PropType.kProtect;
+                Obstacle("box", t, 6, 0.5f, 0.6f);
+                At(Item<Prop>("time", "prop", t), 16)._type = global::Prop.PropType.kTime;
+                break;
+            case 3:
+                var missiles = At(Item<Prop>("missiles", "prop", t), -14);
+                missiles._type = global::Prop.PropType.kMissile;
+                missiles.missiles = new float[] { 4, 5 };
+                Obstacle("block", t, -4, 0.5f, 0.6f).tag = "block";
+                var roof = Obstacle("bus", t, 10, 8, 1).gameObject.AddComponent<BoxCollider>();
+                roof.center = new Vector3(2.5f, 0.7f, 0);
+                roof.size = new Vector3(3, 0.4f, 1);
+                At(Item<Prop>("random", "prop", Obj("props", t).transform), 18)._type = global::Prop.PropType.kRandom;
+                break;
         }
         return road;
+    }
+
+    static T At<T>(T item, float x) where T : Component
+    {
+        item.transform.localPosition = new Vector3(x, 1, 0);
+        return item;
+    }
+
+    /// <summary>A solid box standing on the road, x along the piece.</summary>
+    static BoxCollider Obstacle(string name, Transform road, float x, float length, float height)
+    {
+        var box = Obj(name, road).AddComponent<BoxCollider>();
+        box.transform.localPosition = new Vector3(x, height / 2, 0);
+        box.size = new Vector3(length, height, 1);
+        return box;
     }
 
     static GameObject Piece(string name, float length)
@@ -248,7 +295,7 @@ public static class Scenes
         var go = Obj(name, parent);
         go.tag = tag;
         go.AddComponent<BoxCollider>().isTrigger = true;
-        return go.AddComponent<T>();
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     static GameObject Coin(string name, Coin.CoinType type)

@@ -95,8 +95,8 @@ public class RollBar : MonoBehaviour
 
 		RectTransform rtm = GetComponent<RectTransform>();
 
-		// rollNum picks the slot; a value outside 0..2 throws on posX.
-		rtm.anchoredPosition = new Vector3 (posX[Player.Instance.rollNum],-55,0);
+		// rollNum, already counting this bar, picks the slot: the first bar takes slot 0.
+		rtm.anchoredPosition = new Vector3 (posX[Player.Instance.rollNum - 1],-55,0);
 
 
 

@@ -29,7 +29,7 @@ public class OverTests : GameTest
     {
         PlayerPrefs.SetInt("diamondNum", 9);
         Ride();
-        Exec("run 150"); // 150 s of time less the 0.35 s ridden
+        Exec("run 17.5"); // into the block on piece 3
         Assert.True(On("RebornLayer"));
         Assert.False(Player.Instance.start);
         Assert.Contains("timeTxt: 9", Exec("screen"));

@@ -9,13 +9,18 @@ public class RunTests : GameTest
     static GameScene Ui => P.m_uiLayer;
     static Vector3 X => P.transform.position;
 
-    /// <summary>From the start to GameScene with the bike standing (the ride starts 1 s later).</summary>
-    void Ride(int bike = 0, int level = 0, bool tutorial = false, System.Action menu = null)
+    /// <summary>
+    /// From the start to GameScene with the bike standing (the ride starts 1 s later), on road pieces that carry only their
+    /// coins (as piece 0 does) unless items is set.
+    /// </summary>
+    void Ride(int bike = 0, int level = 0, bool tutorial = false, System.Action menu = null, bool items = false)
     {
         if (!tutorial) PlayerPrefs.SetInt("tutorial", 0);
         PlayerPrefs.SetInt("useBike", bike);
         PlayerPrefs.SetInt("unlock" + bike, level + 1);
         Launch();
+        var build = Engine.PrefabBuilder;
+        if (!items) Engine.PrefabBuilder = path => build(path.StartsWith("Prefabs/Road/") ? "Prefabs/Road/Road0" : path);
         Exec("run 1");
         menu?.Invoke();
         Exec("call PlayerSetting.startGame");
@@ -132,32 +137,43 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void J24_PickupsCoinScoreTimeMagnetShieldSpring()
+    public void J24_PickupsAlongTheRoad()
     {
         Random.InitState(4); // daily task 10: 15 s of magnet, added up
-        Ride();
-        Exec("run 21");
-        int coins = Ui.coinNum, score = Ui.otherScore;
-        float time = Ui.timeLeft;
-        Put<Coin>("coin", 2)._coinType = Coin.CoinType.kGold;
-        Put<Score>("Score", 2.5f);
-        PutProp(Prop.PropType.kTime, 3);
-        PutProp(Prop.PropType.kMagnent, 3.5f);
-        PutProp(Prop.PropType.kProtect, 4);
-        Exec("run 1");
-        Assert.Equal(coins + 3, Ui.coinNum);
-        Assert.Equal(score + 1000, Ui.otherScore);
-        Assert.Equal(time + 20 - 1, Ui.timeLeft, 0.05);
+        Ride(items: true);
+        Exec("run 4.25"); // piece 1: the score item, a bronze, a silver and a gold coin, the spring
+        Assert.Equal(1000, Ui.otherScore);
+        Assert.Equal(1 + 2 + 3, Ui.coinNum);
+        Assert.True(X.y > 1.5f);
+        Exec("run 4.75"); // piece 2: magnet and shield
         Assert.True(P.magnent && P.protectRound.activeSelf);
         Assert.True(Ui.rollBars[0].gameObject.activeSelf && Ui.rollBars[1].gameObject.activeSelf);
-        Assert.Equal(new[] { -199f, -110f }, Ui.rollBars.Take(2).Select(b => ((RectTransform)b.transform).anchoredPosition.x));
+        Assert.Equal(new[] { -283f, -199f }, Ui.rollBars.Take(2).Select(b => ((RectTransform)b.transform).anchoredPosition.x));
         Assert.Equal(6, Global.In().DailyTask[2].currenNum);
-        Put<Score>("Spring", 2);
-        Exec("run 0.3");
-        Assert.True(X.y > 1);
-        Exec("run 9");
+        Exec("run 3"); // the shield sweeps the box away, the magnet pulls the coins, the time prop fills the time up to 150
+        Assert.Null(GameObject.Find("box"));
+        Assert.False(P.playerDie);
+        Assert.Equal(12, Ui.coinNum);
+        Assert.InRange(Ui.timeLeft, 149.5f, 150);
+        Exec("run 2.5"); // piece 3: the missile prop launches two missiles with their warnings
+        Assert.Equal(new[] { 4f, 5f }, Engine.Objects.Where(g => g.GetComponent<Missile>() != null).Select(g => g.transform.position.y));
+        Assert.Equal(2, Engine.Objects.Count(g => g.GetComponent<Warning>() != null && g.transform.parent == Ui._canvas.transform));
+        Exec("run 1");
         Assert.False(P.magnent || P.protectRound.activeSelf);
         Assert.Equal(0, P.rollNum);
+    }
+
+    [Fact]
+    public void RollBarsTakeTheThreeSlotsInTurn()
+    {
+        Ride();
+        Exec("run 4");
+        PutProp(Prop.PropType.kMagnent, 1);
+        PutProp(Prop.PropType.kProtect, 1.5f);
+        PutProp(Prop.PropType.kRocket, 2);
+        Exec("run 1");
+        Assert.Equal(new[] { -283f, -199f, -110f }, Ui.rollBars.Select(b => ((RectTransform)b.transform).anchoredPosition.x));
+        Assert.True(Ui.rollBars.All(b => b.gameObject.activeSelf));
     }
 
     [Fact]
@@ -165,17 +181,13 @@ public class RunTests : GameTest
     {
         PlayerPrefs.SetInt("coinLevel", 2);
         Ride();
+        var styles = Engine.Objects.Where(o => o.name.EndsWith("Coin3(Clone)")).OrderBy(o => o.transform.position.x).Take(3).ToArray();
+        Assert.Equal(new[] { "BronzeCoin3(Clone)", "SilverCoin3(Clone)", "GoldCoin3(Clone)" }, styles.Select(o => o.name));
+        Assert.Equal(new[] { 15f, 17f, 19f }, styles.Select(o => o.transform.position.x));
+        Assert.DoesNotContain(Engine.Objects, o => o.name == "coin");
         Exec("run 4");
-        var c = Put<Coin>("coin", 3);
-        c._type = Coin.CoinType.kSilver;
-        int coins = Ui.coinNum;
-        Exec("run 0.1");
-        var copy = GameObject.Find("SilverCoin3(Clone)");
-        Assert.False(c.gameObject.activeSelf);
-        Assert.Equal(c.transform.position, copy.transform.position);
-        Exec("run 1");
-        Assert.Null(GameObject.Find("SilverCoin3(Clone)"));
-        Assert.Equal(coins + 2, Ui.coinNum);
+        Assert.All(styles, o => Assert.True(o == null));
+        Assert.Equal(1 + 2 + 3, Ui.coinNum);
     }
 
     [Theory]
@@ -281,15 +293,25 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void J25_ObstacleWithoutShieldEndsTheRide()
+    public void J25_JumpTheBlockLandOnTheBusThenCrash()
     {
-        Ride();
-        Exec("run 4");
-        Obstacle("box", 2);
-        Exec("run 1");
+        Ride(items: true);
+        Exec("run 15.6");
+        Exec("tap touchPanle"); // onto the block
+        Exec("run 2.05");
+        var log = Phone(() =>
+        {
+            Exec("tap touchPanle"); // onto the bus, whose roof is then hit from behind
+            Exec("run 3");
+        });
+        Assert.Contains("OnCollisionEnter bus", log);
+        Assert.False(P.playerDie);
+        Assert.True(X.x > 100);
+        log = Phone(() => Exec("run 16")); // a rocket over piece 1, then the next block without a jump
+        Assert.Contains("playerDie because of : block", log);
         Assert.True(P.playerDie);
         Assert.False(Ui.rebornLayer.activeSelf);
-        Exec("run 1");
+        Exec("run 1.5");
         Assert.True(Ui.rebornLayer.activeSelf);
     }
 

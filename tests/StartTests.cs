@@ -113,15 +113,18 @@ public class StartTests : GameTest
         Assert.NotNull(GameObject.Find("tutorialLayer"));
         Exec("call GameScene.tutorialEndToStart");
         Exec("run 5");
-        int meters = Shown("meterLable");
+        Assert.Equal(1000 + 6 * 2 + 12 * Shown("meterLable"), Shown("scoreLable")); // the score item and three coins
+        Exec("run 10");
         var bike = Player.Instance.transform;
-        float y = bike.position.y;
         Exec("tap touchPanle");
         Exec("run 0.2");
-        Assert.True(bike.position.y > y + 0.3f);
-        Exec("run 2");
-        Assert.True(Shown("meterLable") > meters);
-        Exec("run 145");
+        Assert.True(bike.position.y > 0.3f);
+        Exec("run 1.8");
+        Exec("tap touchPanle");
+        Exec("run 3");
+        Assert.True(Shown("meterLable") > 90);
+        Assert.Null(GameObject.Find("RebornLayer"));
+        Exec("run 20");
         Assert.NotNull(GameObject.Find("RebornLayer"));
         Exec("call RebornLayer.close");
         Exec("run 3");
