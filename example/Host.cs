@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The host's part of the start: loads StartScene on the engine stand-in, runs the frame loop and reads
-/// one command a line (run, call, tap, key, watched, screen).
+/// one command a line (run, call, tap, key, background, watched, screen).
 /// </summary>
 public static class Host
 {
@@ -62,6 +62,11 @@ public static class Host
                 var go = Find(rest);
                 foreach (var t in go.GetComponents<EventTrigger>()) t.OnPointerDown(new PointerEventData());
                 foreach (var t in go.GetComponents<EventTrigger>()) t.OnPointerClick(new PointerEventData());
+                Engine.Frame();
+                return "";
+            case "background":
+                Engine.Broadcast("OnApplicationPause", true);
+                Engine.Broadcast("OnApplicationPause", false);
                 Engine.Frame();
                 return "";
             case "watched":

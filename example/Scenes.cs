@@ -17,7 +17,7 @@ public static class Scenes
     /// <summary>Array lengths that differ from three, by "Type.field".</summary>
     static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
     {
-        ["PreSetting.btn"] = 6, ["GameScene.bgs"] = 4, ["GameScene.tutorialInfo"] = 4, ["PropSetting.coin"] = 5,
+        ["PreSetting.btn"] = 6, ["GameScene.bgs"] = 4, ["PropSetting.coin"] = 5,
         ["ProgressBar.propImage"] = 4, ["PlayerSetting.progressBar"] = 2,
     };
 
@@ -33,7 +33,7 @@ public static class Scenes
         "PlayerSetting.inforPanle", "PropSetting.inforPanle", "PreSetting.noDiamond", "LimitTask.limitLayer", "LimitTask.rollBack",
         "LimitTask.complete", "Setting.m_languagePanel", "TimeGift.GiftPanel", "TimeGift.claimedBtn", "TimeGift.completeSp",
         "LevelBtns.nextBtn", "LevelBtns.unlockBtn", "LevelBtns.lockBtn", "LevelMission.tutorial", "LevelMission.lastTitle",
-        "LevelMission.grayBtn", "GameOver.txtAn", "GameOver.RateLayer", "GameScene.tutorialLayer", "GameScene.bgs",
+        "LevelMission.grayBtn", "GameOver.txtAn", "GameOver.RateLayer", "GameScene.bgs",
         "Player.flyMc", "Player.protectRound", "GiftLayer.priseBg", "GiftLayer.coinSp", "GiftLayer.timeSp", "GiftLayer.scoreSp",
         "GiftLayer.playBtn",
     };
@@ -133,6 +133,8 @@ public static class Scenes
             return bar.AddComponent<RollBar>();
         }).ToArray();
         var touch = Obj("touchPanle", camera.transform);
+        ui.tutorialLayer = Obj("tutorialLayer", camera.transform, false);
+        ui.tutorialInfo = Enumerable.Range(0, 4).Select(i => Obj("tutorialInfo" + i, ui.tutorialLayer.transform, i == 0)).ToArray();
         var bgs = Enumerable.Range(1, 3).Select(i => Piece("BG" + i, BgLength)).ToArray();
         foreach (var bg in bgs) bg.SetActive(false); // Player.Start shows the mission's one
         ui.players = Enumerable.Range(0, 3).Select(i => Bike(i, ui, touch, bgs)).ToArray();

@@ -100,9 +100,15 @@ public class OverTests : GameTest
         Assert.True(On("PauseLayer"));
         Exec("call PauseLayer.resume");
         Assert.False(On("PauseLayer"));
-        Engine.Broadcast("OnApplicationPause", false);
+        Exec("background");
         Assert.True(On("PauseLayer"));
         Assert.Equal(0, Time.timeScale);
+        int meters = Ui.meter;
+        Exec("run 1");
+        Assert.Equal(meters, Ui.meter);
+        Exec("call PauseLayer.resume");
+        Exec("run 1");
+        Assert.True(Ui.meter > meters);
     }
 
     [Theory]
@@ -153,8 +159,9 @@ public class OverTests : GameTest
     {
         PlayerPrefs.SetInt("playTimes", 5);
         Ride();
+        Exec("background");
         Assert.True(On("GiftLayer") && On("boxSp") && On("showAd"));
-        Assert.False(Player.Instance.start || On("playBtn"));
+        Assert.False(Player.Instance.start || On("playBtn") || On("PauseLayer"));
         Assert.Contains("phone: playGiftAd()", Phone(() => Exec("call GiftLayer.playAd")));
         float total = Ui.timeTotal;
         UnityEngine.Random.InitState(seed);

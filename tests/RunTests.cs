@@ -56,6 +56,7 @@ public class RunTests : GameTest
         Ride(tutorial: true);
         Exec("run 2");
         Assert.True(Ui.tutorialLayer.activeSelf);
+        Assert.Equal(new[] { "tutorialInfo0" }, Ui.tutorialInfo.Where(t => t.activeInHierarchy).Select(t => t.name));
         Assert.False(P.start);
         for (int i = 0; i < 3; i++) Exec("call GameScene.showTutorial 1");
         Assert.Equal(new[] { false, false, false, true }, Ui.tutorialInfo.Select(t => t.activeSelf));
@@ -65,6 +66,7 @@ public class RunTests : GameTest
         Assert.False(Ui._left.interactable);
         Exec("call GameScene.tutorialEndToStart");
         Assert.True(P.start);
+        Assert.DoesNotContain(Ui.tutorialInfo, t => t.activeInHierarchy);
         Assert.Equal(0, PlayerPrefs.GetInt("tutorial", 1));
     }
 
