@@ -235,13 +235,12 @@ public static class Scenes
         ground.tag = "Road";
         ground.center = new Vector3(0, -0.5f, 0);
         ground.size = new Vector3(RoadLength, 1, 10);
+        var t = road.transform;
         for (int i = 0; i < 3; i++)
         {
-            var coin = Item<Coin>("coin", "coin", road.transform);
-            coin.transform.localPosition = new Vector3(10 + 2 * i, 1, 0);
+            var coin = At(Item<Coin>("coin", "coin", t), 10 + 2 * i);
             coin._coinType = coin._type = (global::Coin.CoinType)i;
         }
-        var t = road.transform;
         switch (number)
         {
             case 1:
