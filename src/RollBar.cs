@@ -67,15 +67,17 @@ public class RollBar : MonoBehaviour
 
 	{
 
-		// Cancelling both timers stops a pending blink or second hide from decrementing rollNum
-		// again.
+		// Cancelling both timers stops a pending blink or second hide; only a bar that is up
+		// comes off the count.
 		CancelInvoke("hide");
 
 		CancelInvoke("blink");		
 
-		gameObject.SetActive (false);
+		if (gameObject.activeSelf)
 
-		Player.Instance.rollNum --;
+			Player.Instance.rollNum --;
+
+		gameObject.SetActive (false);
 
 	}
 
@@ -92,6 +94,11 @@ public class RollBar : MonoBehaviour
 			Invoke ("blink", time);		
 
 		}
+
+		// A bar that is already up was counted again by its caller: it counts once.
+		if (gameObject.activeSelf)
+
+			Player.Instance.rollNum --;
 
 		RectTransform rtm = GetComponent<RectTransform>();
 

@@ -166,16 +166,25 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void RollBarsTakeTheThreeSlotsInTurn()
+    public void RollBarsTakeTheThreeSlotsAndCountEachBarOnce()
     {
         Ride();
         Exec("run 4");
         PutProp(Prop.PropType.kMagnent, 1);
-        PutProp(Prop.PropType.kProtect, 1.5f);
-        PutProp(Prop.PropType.kRocket, 2);
+        PutProp(Prop.PropType.kRocket, 1.5f);
         Exec("run 1");
-        Assert.Equal(new[] { -283f, -199f, -110f }, Ui.rollBars.Select(b => ((RectTransform)b.transform).anchoredPosition.x));
-        Assert.True(Ui.rollBars.All(b => b.gameObject.activeSelf));
+        PutProp(Prop.PropType.kProtect, 1, P.transform.position.y);
+        Exec("run 0.5");
+        Assert.Equal(new[] { -283f, -110f, -199f }, Ui.rollBars.Select(b => ((RectTransform)b.transform).anchoredPosition.x));
+        Assert.Equal(3, P.rollNum);
+        Exec("run 3");
+        Assert.False(P.magnent);
+        Assert.True(Ui.rollBars[0].gameObject.activeSelf);
+        PutProp(Prop.PropType.kMagnent, 1, P.transform.position.y);
+        Exec("run 0.5");
+        Assert.Equal(3, P.rollNum);
+        Exec("run 10");
+        Assert.Equal(0, P.rollNum);
     }
 
     [Fact]
