@@ -315,8 +315,9 @@ public class Global
             }
             if(item.savedNum + _cur >= item.target)
             {
-                // Capped at target so the stored progress never exceeds the goal.
+                // Capped at target so the stored progress never exceeds the goal, now or at game over.
                 item.savedNum = item.target;
+                item.currenNum = item.target;
                 Global.In().updateTask(item);
                 Player.Instance.showTaskComplete(item);
                 _list.RemoveAt(i);

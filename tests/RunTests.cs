@@ -359,6 +359,7 @@ public class RunTests : GameTest
             d[1].savedNum = 2999;
             d[2].savedNum = 4;
             l[3].savedNum = all ? 400 : 0;
+            l[4].savedNum = 4;
             l[5].savedNum = 39990;
         });
         Exec("run 3"); // the dirt bike's 6 s rocket, a coin, 10 points
@@ -366,11 +367,15 @@ public class RunTests : GameTest
         Assert.Equal(4, Engine.Objects.Count(o => o.GetComponent<TaskBox>() != null && o.transform.parent == Ui.transform));
         Assert.Equal(all ? 2 : 1, g.unlockLevel);
         Assert.Equal(all ? 5000 : 0, g.goldNum);
+        P.timeOver();
+        Engine.Frame();
+        Exec("call RebornLayer.close"); // game over saves the tasks
+        Exec("run 1");
         FreshGlobal();
         g = Global.In();
         g.readTasks();
         Assert.Equal(new[] { 3000, 10, 6, 40000 }, g.DailyTask.Skip(1).Concat(g.LevelTask.Skip(4).Take(2)).Select(t => t.savedNum));
         Assert.Equal(all ? 2 : 1, g.unlockLevel);
-        Assert.Equal(all ? 5000 : 0, g.goldNum);
+        Assert.Equal((all ? 5000 : 0) + 12, g.goldNum); // and the round's coins
     }
 }
