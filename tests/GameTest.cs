@@ -35,5 +35,10 @@ public abstract class GameTest : IDisposable
 
     protected static string Exec(string command) => Host.Exec(command);
 
+    protected static void TimeOut() { Player.Instance.timeOver(); Engine.Frame(); }
+
+    /// <summary>Time runs out and the revive offer is closed: game over.</summary>
+    protected static void End() { TimeOut(); Exec("call RebornLayer.close"); }
+
     public void Dispose() => Directory.Delete(Dir, true);
 }

@@ -20,10 +20,6 @@ public class OverTests : GameTest
         Exec("run 2");
     }
 
-    static void TimeOut() { Player.Instance.timeOver(); Engine.Frame(); }
-
-    static void End() { TimeOut(); Exec("call RebornLayer.close"); }
-
     [Fact]
     public void J27_CountdownVideoReviveTooFewGemsShopThenRunEndsAtZero()
     {

@@ -367,9 +367,7 @@ public class RunTests : GameTest
         Assert.Equal(4, Engine.Objects.Count(o => o.GetComponent<TaskBox>() != null && o.transform.parent == Ui.transform));
         Assert.Equal(all ? 2 : 1, g.unlockLevel);
         Assert.Equal(all ? 5000 : 0, g.goldNum);
-        P.timeOver();
-        Engine.Frame();
-        Exec("call RebornLayer.close"); // game over saves the tasks
+        End(); // game over saves the tasks
         Exec("run 1");
         FreshGlobal();
         g = Global.In();
