@@ -26,10 +26,12 @@ public class PauseLayer : MonoBehaviour
         if (_showNative)
         {
             pauseNoAd.SetActive(false);
+            pauseAd.SetActive(true);
         }
         else
         {
             pauseAd.SetActive(false);
+            pauseNoAd.SetActive(true);
         }
         // Escape is ignored for 1.2 s after opening, so the press that opened the pause does not
         // also close it.

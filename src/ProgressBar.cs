@@ -46,15 +46,15 @@ public class ProgressBar : MonoBehaviour
 			// This adds 0.05 each frame, so at 60 fps the slider rises 3 units per second.
 			_slider.value += 0.05f;
 
-			int percent = (int)_slider.value;
+			int percent = (int)(_slider.value * 100);
 
 			percentText.text = percent.ToString()+"%"; 
 
 
 
-			// Stops once within 0.1 of the target, or once past it, since the difference then
+			// Stops once within 0.1 percent of the target, or once past it, since the difference then
 			// turns negative.
-			if (_targetPercent - _slider.value < 0.1f)
+			if (_targetPercent - _slider.value * 100 < 0.1f)
 
 			{
 

@@ -143,6 +143,10 @@ public class BikeLevelTests : GameTest
         Assert.True(props.inforPanle.gameObject.activeSelf);
         Exec("run 3.1");
         Assert.False(props.inforPanle.gameObject.activeSelf);
+        props.progress.progressTo(50);
+        Exec("run 0.5");
+        Assert.Equal(0.5f, props.progress._slider.value, 2);
+        Assert.Equal("50%", props.progress.percentText.text);
     }
 
     [Theory]

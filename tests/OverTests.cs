@@ -96,7 +96,10 @@ public class OverTests : GameTest
         Assert.True(On("PauseLayer"));
         Exec("call PauseLayer.resume");
         Assert.False(On("PauseLayer"));
+        var pause = Ui.pauseLayer.GetComponent<PauseLayer>();
+        pause.pauseAd.SetActive(false); // as a pause with no native ad leaves it
         Exec("background");
+        Assert.True(pause.pauseAd.activeSelf && !pause.pauseNoAd.activeSelf);
         Assert.True(On("PauseLayer"));
         Assert.Equal(0, Time.timeScale);
         int meters = Ui.meter;
