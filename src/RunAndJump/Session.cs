@@ -21,9 +21,9 @@ namespace RunAndJump {
 
 
 			// Both assets load in Awake, so the lookups below need Awake to have run first.
-			_levels = Resources.Load<LevelsPackage>("LevelsPackage");
+			_levels = Resources.Load<LevelsPackage>(LevelsPackage.ResourcePath);
 
-			_bgs 	= Resources.Load<LevelsBackground>("LevelsBackgroud");
+			_bgs 	= Resources.Load<LevelsBackground>(LevelsBackground.ResourcePath);
 
 		}
 
