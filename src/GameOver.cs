@@ -73,8 +73,8 @@ public class GameOver : MonoBehaviour
             }
         }
 
-        // Example: coin level 2, property[4] = 50 and goldDouble = 1 gives 1.5 + 0.5 + 0 = 2.0.
-        coinMutil = coinLevel[Player.Instance.coinLevel] + Player.Instance.property[4] * 0.01f + (Player.Instance.goldDouble - 1);
+        // Example: coin level 2, a gold skill of 50 and goldDouble = 1 gives 1.5 + 0.5 + 0 = 2.0.
+        coinMutil = coinLevel[Player.Instance.coinLevel] + Player.Instance.property[(int)Player.PropertyType.kGold] * 0.01f + (Player.Instance.goldDouble - 1);
 
         _coin = (int)(Player.Instance.m_uiLayer.coinNum * coinMutil);
 
@@ -84,8 +84,8 @@ public class GameOver : MonoBehaviour
 
         PlayerPrefs.SetInt("goldNum", Global.In().goldNum);
 
-        // Example: property[5] = 50 and scoreDouble = 2 gives 1 + 0.5 + 1 = 2.5.
-        scoreMutil = 1 + Player.Instance.property[5] * 0.01f + Player.Instance.scoreDouble - 1 ;
+        // Example: a score skill of 50 and scoreDouble = 2 gives 1 + 0.5 + 1 = 2.5.
+        scoreMutil = 1 + Player.Instance.property[(int)Player.PropertyType.kScore] * 0.01f + Player.Instance.scoreDouble - 1 ;
 
         _score = (int)(Player.Instance.m_uiLayer.score * scoreMutil);
 

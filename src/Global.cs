@@ -136,9 +136,9 @@ public class Global
         }
         playMission = PlayerPrefs.GetInt("playMission", 1);
 
-        propLevel[0] = PlayerPrefs.GetInt("propLevel", 0);
-        propLevel[1] = PlayerPrefs.GetInt("timeLevel", 0);
-        propLevel[2] = PlayerPrefs.GetInt("coinLevel", 0);
+        propLevel[(int)PropertyEnum.pProp] = PlayerPrefs.GetInt("propLevel", 0);
+        propLevel[(int)PropertyEnum.pTime] = PlayerPrefs.GetInt("timeLevel", 0);
+        propLevel[(int)PropertyEnum.pCoin] = PlayerPrefs.GetInt("coinLevel", 0);
 
         todayDate = PlayerPrefs.GetString("todayDate", string.Empty);
 

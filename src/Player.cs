@@ -196,7 +196,7 @@ public class Player : MonoBehaviour
 
 		StartCoroutine (loadBg ());
 
-		propertyAdd = Global.In ().propLevel [0] * 0.2f;
+		propertyAdd = Global.In ().propLevel [(int)Global.PropertyEnum.pProp] * 0.2f;
 		if (Global.In ().startApp) {
 			Global.In ().readTasks ();
 		}
@@ -206,7 +206,7 @@ public class Player : MonoBehaviour
 		rocketSound.mute = Global.In ().effectOn == 0;
 		coinSound.mute = Global.In ().effectOn == 0;
 		_coinEffect = (GameObject)Resources.Load ("Prefabs/CoinEffect");
-		coinLevel = Global.In ().propLevel [2];
+		coinLevel = Global.In ().propLevel [(int)Global.PropertyEnum.pCoin];
 		coinStyle [0] = (GameObject)Resources.Load ("Prefabs/BronzeCoin" + (coinLevel + 1));
 		coinStyle [1] = (GameObject)Resources.Load ("Prefabs/SilverCoin" + (coinLevel + 1));
 		coinStyle [2] = (GameObject)Resources.Load ("Prefabs/GoldCoin" + (coinLevel + 1));
@@ -946,7 +946,7 @@ public class Player : MonoBehaviour
 		body.constraints  =  RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 		playerMc.SetActive (false);
 		flyMc.SetActive (true);
-		float _time = 4 + property[0];
+		float _time = 4 + property[(int)PropertyType.kRocket];
 
 		m_uiLayer.rollBars[2].show(-1 , 2);
 		Invoke ("stopFly", _time);
@@ -983,8 +983,8 @@ public class Player : MonoBehaviour
 			Destroy (coll.gameObject);
 
 		} else if (coll.GetComponent<Collider> ().CompareTag ("Score")) {
-			// 1000 points, raised by property[5] percent. For example, 20 gives 1200.
-			float _score = 1000 * (1 + property[5] * 0.01f);
+			// 1000 points, raised by the score skill's percent. For example, 20 gives 1200.
+			float _score = 1000 * (1 + property[(int)PropertyType.kScore] * 0.01f);
 
 			m_uiLayer.addScore( (int)_score );
 			addPropEffect( coll.gameObject );
@@ -1021,7 +1021,7 @@ public class Player : MonoBehaviour
 			case Prop.PropType.kMagnent:
 				// Picking up a magnet while one is active restarts its timer and does not add up.
 				// The bar is shown 3 s shorter than the real duration.
-				float _time = 6 + property [1] + propertyAdd;
+				float _time = 6 + property [(int)PropertyType.kMagnent] + propertyAdd;
 				if (magnent) {
 					m_uiLayer.rollBars [0].hide ();
 					CancelInvoke ("resetMagnent");
@@ -1047,7 +1047,7 @@ public class Player : MonoBehaviour
 				Destroy (coll.gameObject);
 				break;
 			case Prop.PropType.kTime:
-				m_uiLayer.addTime (20 + property [3] + Global.In ().propLevel [1] );
+				m_uiLayer.addTime (20 + property [(int)PropertyType.kTime] + Global.In ().propLevel [(int)Global.PropertyEnum.pTime] );
 				Destroy (coll.gameObject);
 				break;
 			case Prop.PropType.kProtect:
@@ -1066,7 +1066,7 @@ public class Player : MonoBehaviour
 
 				protect = true;
 				protectRound.SetActive (true);
-				_time = 6 + property [2] + propertyAdd;
+				_time = 6 + property [(int)PropertyType.kProtect] + propertyAdd;
 				rollNum++;
 				m_uiLayer.rollBars [1].show (_time - 3, 1);
 				ProtectTime += _time;

@@ -257,9 +257,9 @@ public class PlayerSetting : MonoBehaviour
         progressBar[1].setNum(Global.In().getSkillNow(curShowPlayerId, skillId, id));
         progressBar[1].setImage(skillId);
 
-        // Skill types 4 and 5 are shown as the coin and score bonus percentages.
-        coinPro.text = "+"+Global.In().getSkillNow(_playerId, 4, id) + "%";
-        scorePro.text = "+" + Global.In().getSkillNow(_playerId, 5, id) + "%";
+        // The gold and score skill types are shown as the coin and score bonus percentages.
+        coinPro.text = "+"+Global.In().getSkillNow(_playerId, (int)Player.PropertyType.kGold, id) + "%";
+        scorePro.text = "+" + Global.In().getSkillNow(_playerId, (int)Player.PropertyType.kScore, id) + "%";
 
     }
 
