@@ -268,8 +268,7 @@ public class Global
 
     public float getSkillMax(int _playerId, int _skillType)
     {
-        float data = maxSkill[_skillType];
-                return data;
+        return maxSkill[_skillType];
     }
 
 	/// <summary>

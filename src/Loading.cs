@@ -15,7 +15,7 @@ public class Loading : MonoBehaviour
 
     void Start()
     {
-        bool ad = (bool)ADSdk.In().callFuncReturn("showNativeAndInter", new object[] { false, 1f, 0.7f, -1f, 0.15f });
+        ADSdk.In().callFuncReturn("showNativeAndInter", new object[] { false, 1f, 0.7f, -1f, 0.15f });
         int onlinetime = PlayerPrefs.GetInt("onLineTime", 0);
         // Each opening of this screen adds 2 to the stored online time.
         PlayerPrefs.SetInt("onLineTime", onlinetime + 2);

@@ -1076,9 +1076,8 @@ public class Player : MonoBehaviour
 				Destroy (coll.gameObject);
 				break;
 			case Prop.PropType.kMissile:
-				Prop _p = coll.gameObject.GetComponent<Prop> ();
-				for (int i = 0; i < _p.missiles.Length; i++) {
-					addMissile (_p.missiles [i], _p.distance[i], _p.speed[i]);
+				for (int i = 0; i < _prop.missiles.Length; i++) {
+					addMissile (_prop.missiles [i], _prop.distance[i], _prop.speed[i]);
 				}
 				Destroy (coll.gameObject);
 				break;

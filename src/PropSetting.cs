@@ -63,7 +63,7 @@ public class PropSetting : MonoBehaviour {
 			}
 			initProperty ();
 			GameObject effect = (GameObject)Resources.Load ("Effects/Common/bike/jineng_shengji");
-			GameObject _e = GameObject.Instantiate (effect) as GameObject;
+			GameObject _e = GameObject.Instantiate (effect);
 			// The effect is parented beside the shown player and removed after 1.5 s.
 			_e.transform.parent = players [playerSet.curShowPlayerId].transform.parent;
 

@@ -19,17 +19,13 @@ public class TaskBox : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Vector3 targetPostion;
-        targetPostion =new Vector3();
         if (move==1)
         {
-             targetPostion = Vector3.MoveTowards(transform.localPosition, new Vector3(80, 290, 0), 150 * Time.deltaTime);
-            transform.localPosition = targetPostion;
+            transform.localPosition = Vector3.MoveTowards(transform.localPosition, new Vector3(80, 290, 0), 150 * Time.deltaTime);
         }
         else if (move==2)
         {
-            targetPostion = Vector3.MoveTowards(transform.localPosition, new Vector3(80,420, 0), 150 * Time.deltaTime);
-            transform.localPosition = targetPostion;
+            transform.localPosition = Vector3.MoveTowards(transform.localPosition, new Vector3(80,420, 0), 150 * Time.deltaTime);
         }
     }
 

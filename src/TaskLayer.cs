@@ -44,7 +44,7 @@ public class TaskLayer : MonoBehaviour
             }
             // Each task's prefab is picked by its picId.
             GameObject task = (GameObject)Resources.Load("Prefabs/Task/task" + _task.picId);
-            GameObject _box = Instantiate(task) as GameObject;
+            GameObject _box = Instantiate(task);
             TaskBox _taskBox = _box.GetComponent<TaskBox>();
             _taskBox.init(_task);
             _box.transform.SetParent(transform);
