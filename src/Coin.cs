@@ -44,12 +44,12 @@ public class Coin : MonoBehaviour {
 		}
 
 		if (flyTo) {
-			Vector3 tgp = Player.Instance.transform.position + new Vector3 (0, 0.65f , 0);
-			Vector3 dir = tgp - transform.position;
+			Vector3 target = Player.Instance.transform.position + new Vector3 (0, 0.65f , 0);
+			Vector3 dir = target - transform.position;
 			dir.Normalize ();
 			// Fixed step per frame, not scaled by deltaTime: 0.35 while the coin is behind the
 			// target, 0.15 once past it.
-			if (transform.position.x < tgp.x) {
+			if (transform.position.x < target.x) {
 				dir = dir * 0.35f;
 			} else {
 				dir = dir * 0.15f;

@@ -151,11 +151,11 @@ public class GameOver : MonoBehaviour
                 coinTxt = coinTxt1;
 
                 meterTxt1.text = Player.Instance.m_uiLayer.meter.ToString();
-                RectTransform tr = hasAdBtn.GetComponent<RectTransform>();
-                tr.anchoredPosition = new Vector2(_hasAdBtnX, tr.anchoredPosition.y);
+                RectTransform btnRect = hasAdBtn.GetComponent<RectTransform>();
+                btnRect.anchoredPosition = new Vector2(_hasAdBtnX, btnRect.anchoredPosition.y);
 
-                RectTransform tr1  = hasAd.GetComponent<RectTransform>();
-                tr1.anchoredPosition = new Vector2(-_hasAdPosX, tr1.anchoredPosition.y);
+                RectTransform adRect  = hasAd.GetComponent<RectTransform>();
+                adRect.anchoredPosition = new Vector2(-_hasAdPosX, adRect.anchoredPosition.y);
             }
             else
             {

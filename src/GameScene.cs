@@ -55,7 +55,7 @@ public class GameScene : MonoBehaviour {
 	public List<Task> CoinTask = new List<Task>();
 	public List<Task> scoreTask = new List<Task>();
 
-	private GUIStyle bb = new GUIStyle ();  
+	private GUIStyle labelStyle = new GUIStyle ();  
 	void Awake () {
 		// Enables only the chosen bike; players needs at least three entries.
 		for (int i = 0; i < 3; i++) {
@@ -233,12 +233,12 @@ public class GameScene : MonoBehaviour {
 
 	public void addMissleWarning(float _y,GameObject missile)
 	{
-		GameObject n =  Instantiate(warn);
-		n.transform.SetParent(_canvas.transform);
-		n.GetComponent<Image>().rectTransform.position = new Vector3(Screen.width - missleWarnSp.bounds.size.x*50,_y,0);
+		GameObject _warn =  Instantiate(warn);
+		_warn.transform.SetParent(_canvas.transform);
+		_warn.GetComponent<Image>().rectTransform.position = new Vector3(Screen.width - missleWarnSp.bounds.size.x*50,_y,0);
 		// The warning is destroyed after 1.5 seconds, whatever the missile does.
-		Destroy (n, 1.5f);
-		n.GetComponent<Warning> ().init (missile);
+		Destroy (_warn, 1.5f);
+		_warn.GetComponent<Warning> ().init (missile);
 	}
 
 	public void showTutorial(int _dir)
@@ -317,8 +317,8 @@ public class GameScene : MonoBehaviour {
 	void OnGUI() 
 	{ 
 		if(Global.In().unlockVersion){
-		bb.fontSize = 40;
-		GUI.Label (new Rect(100,10,100,100), " " + fps.ToString("f2") , bb);  
+		labelStyle.fontSize = 40;
+		GUI.Label (new Rect(100,10,100,100), " " + fps.ToString("f2") , labelStyle);  
 		} 
 	} 
 }

@@ -429,20 +429,20 @@ public class Global
     /// <returns></returns>
     public bool isSameDay()
     {
-        bool flag = false;
+        bool sameDay = false;
         // Compares culture-formatted strings of DateTime.Today; a change of device locale makes
         // the same day compare as different.
         if (todayDate == System.DateTime.Today.ToString())
         {
-            flag = true;
+            sameDay = true;
         }
         else
         {
-            flag = false;
+            sameDay = false;
             todayDate = System.DateTime.Today.ToString();
             PlayerPrefs.SetString("todayDate", todayDate);
         }
-        return flag;
+        return sameDay;
     }
 
     public void updateTask(Task _task)

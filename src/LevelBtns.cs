@@ -62,11 +62,11 @@ public class LevelBtns : MonoBehaviour
         // Each click spawns a new mission panel under this button's parent; it is destroyed by
         // LevelMission.close.
         GameObject levelMission = (GameObject)Resources.Load("Prefabs/MissionInfo");
-        GameObject temp = Instantiate(levelMission);
-        temp.transform.parent = transform.parent;
-        temp.transform.localPosition = new Vector3(-13, -15, 0);
-        temp.transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
-        _mission = temp.GetComponent<LevelMission>();
+        GameObject missionPanel = Instantiate(levelMission);
+        missionPanel.transform.parent = transform.parent;
+        missionPanel.transform.localPosition = new Vector3(-13, -15, 0);
+        missionPanel.transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
+        _mission = missionPanel.GetComponent<LevelMission>();
         _mission.init(_levelId);
     }
 

@@ -57,8 +57,8 @@ public class LevelMission : MonoBehaviour
                 // Tasks are stored three per level, so level 2 uses entries 6, 7 and 8; LevelTask
                 // needs at least 3 * level + 3 entries.
                 Task t = Global.In().LevelTask[i + _level * 3];
-                GameObject tempTask = (GameObject)Resources.Load("Prefabs/Task/task" + t.picId);
-                GameObject taskObj = Instantiate(tempTask);
+                GameObject taskPrefab = (GameObject)Resources.Load("Prefabs/Task/task" + t.picId);
+                GameObject taskObj = Instantiate(taskPrefab);
                 TaskBox taskbox = taskObj.GetComponent<TaskBox>();
                 taskbox.init(t);
                 taskObj.transform.parent = holder.transform;

@@ -22,13 +22,13 @@ public class ModifyGold : MonoBehaviour
     {
         // Works out the difference from the current total and spends its negative, so the total
         // ends at the typed value; int.Parse throws on text that is not a number.
-        int temp = int.Parse(_gold.text) - Global.In().goldNum;
-        PreSetting.Instance.costCoin(-temp);
+        int difference = int.Parse(_gold.text) - Global.In().goldNum;
+        PreSetting.Instance.costCoin(-difference);
     }
 
     public void modifyDiamond()
     {
-        int temp = int.Parse(_diamond.text) - Global.In().diamondNum;
-        PreSetting.Instance.costDiamond(-temp);
+        int difference = int.Parse(_diamond.text) - Global.In().diamondNum;
+        PreSetting.Instance.costDiamond(-difference);
     }
 }

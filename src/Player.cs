@@ -136,7 +136,7 @@ public class Player : MonoBehaviour
 	GameObject			magnentEffect;
 
 	/// <summary>
-	/// Loads skill values into property by the skill type of the bike. _temp is the stored unlock
+	/// Loads skill values into property by the skill type of the bike. _level is the stored unlock
 	/// level minus one.
 	/// </summary>
 	void Awake()
@@ -147,17 +147,17 @@ public class Player : MonoBehaviour
 		Physics.gravity = new Vector3(0, gravity, 0);
 
 		// If there is no unlock entry, this gives -1.
-		int _temp = PlayerPrefs.GetInt("unlock" + playerId, 0 ) - 1;
+		int _level = PlayerPrefs.GetInt("unlock" + playerId, 0 ) - 1;
 
 		int _type = Global.In ().getSkillType (playerId, 0 );
-		property [_type] = Global.In ().getSkillNow (playerId, _type, _temp);
+		property [_type] = Global.In ().getSkillNow (playerId, _type, _level);
 		Debug.Log (_type + " property[_skillType ] " + property [_type]);
 
 		_type = Global.In ().getSkillType (playerId, 1 );
-		property [_type] = Global.In ().getSkillNow (playerId, _type, _temp);
+		property [_type] = Global.In ().getSkillNow (playerId, _type, _level);
 
-		property [(int)PropertyType.kGold] = Global.In ().getSkillNow (playerId, (int)PropertyType.kGold, _temp);
-		property [(int)PropertyType.kScore] = Global.In ().getSkillNow (playerId, (int)PropertyType.kScore, _temp);
+		property [(int)PropertyType.kGold] = Global.In ().getSkillNow (playerId, (int)PropertyType.kGold, _level);
+		property [(int)PropertyType.kScore] = Global.In ().getSkillNow (playerId, (int)PropertyType.kScore, _level);
 	}
 
 
@@ -191,8 +191,8 @@ public class Player : MonoBehaviour
 		// additively, so that load is not treated as a background.
 		SceneManager.sceneLoaded += sceneLoaded;
 
-		List<LevelLoopData> _data2 = Singleton<Session>.Instance.GetBgLoopData();
-		_bgLoopData = _data2 [currentBgLoop];
+		List<LevelLoopData> _bgData = Singleton<Session>.Instance.GetBgLoopData();
+		_bgLoopData = _bgData [currentBgLoop];
 
 		StartCoroutine (loadBg ());
 
@@ -354,24 +354,24 @@ public class Player : MonoBehaviour
 	/// </summary>
 	void sceneLoaded(Scene _scene, LoadSceneMode _mode )
 	{
-		GameObject 		_findRoad = GameObject.Find ("Bg");
+		GameObject 		_findBg = GameObject.Find ("Bg");
 
-		if (_findRoad != null) {
-			GameObject _findRoadOld = GameObject.Find ("BgOld");
-			_findRoad.name = "BgOld";
-			if (_findRoadOld == null) {
-				float pp = BG.transform.position.x + BG.GetComponent<Renderer> ().bounds.size.x * 0.5f
-				                    + _findRoad.GetComponent<Renderer> ().bounds.size.x * 0.5f;
-				_findRoad.transform.position = new Vector3 (pp, 0, 108.8f);
+		if (_findBg != null) {
+			GameObject _findBgOld = GameObject.Find ("BgOld");
+			_findBg.name = "BgOld";
+			if (_findBgOld == null) {
+				float _x = BG.transform.position.x + BG.GetComponent<Renderer> ().bounds.size.x * 0.5f
+				                    + _findBg.GetComponent<Renderer> ().bounds.size.x * 0.5f;
+				_findBg.transform.position = new Vector3 (_x, 0, 108.8f);
 				body.isKinematic = false;
 				StartCoroutine (loadPrefabRoad ());
 			} else {
-				float _t = bgToRemove [bgToRemove.Count - 1].transform.position.x + bgToRemove [bgToRemove.Count - 1].GetComponent<Renderer> ().bounds.size.x * 0.5f
-					+ _findRoad.GetComponent<Renderer> ().bounds.size.x * 0.5f;
-				_findRoad.transform.position = new Vector3 (_t, 0, 108.8f);
+				float _x = bgToRemove [bgToRemove.Count - 1].transform.position.x + bgToRemove [bgToRemove.Count - 1].GetComponent<Renderer> ().bounds.size.x * 0.5f
+					+ _findBg.GetComponent<Renderer> ().bounds.size.x * 0.5f;
+				_findBg.transform.position = new Vector3 (_x, 0, 108.8f);
 			}
 
-			bgRun = _findRoad;
+			bgRun = _findBg;
 		}
 	
 	}
@@ -419,30 +419,30 @@ public class Player : MonoBehaviour
 
 		if ( _bgPrefab.isDone )
 		{
-			GameObject 	road = GameObject.Instantiate (_bgPrefab.asset as GameObject);
+			GameObject 	bg = GameObject.Instantiate (_bgPrefab.asset as GameObject);
 
-			if (road != null) {
+			if (bg != null) {
 				// As with the roads, the name "BgOld" marks that a background already exists. The
 				// first one is placed against the static BG, and later ones against the last piece
 				// in bgToRemove.
-				GameObject _findRoad = GameObject.Find ("BgOld");
-				road.name = "BgOld";
-				if (_findRoad == null) {
-					float pp = BG.transform.position.x + BG.GetComponent<Renderer> ().bounds.size.x * 0.5f
-					           	+ road.GetComponent<Renderer> ().bounds.size.x * 0.5f;
-					road.transform.position = new Vector3 (pp, 0, 108.8f);
+				GameObject _findBg = GameObject.Find ("BgOld");
+				bg.name = "BgOld";
+				if (_findBg == null) {
+					float _x = BG.transform.position.x + BG.GetComponent<Renderer> ().bounds.size.x * 0.5f
+					           	+ bg.GetComponent<Renderer> ().bounds.size.x * 0.5f;
+					bg.transform.position = new Vector3 (_x, 0, 108.8f);
 					// Physics on the rider is switched on only once the first background is in
 					// place, and the first road load begins at the same time. Until then body
 					// stays kinematic from Start.
 					body.isKinematic = false;
 					StartCoroutine (loadPrefabRoad ());
 				} else {
-					float _t = bgToRemove [bgToRemove.Count - 1].transform.position.x + bgToRemove [bgToRemove.Count - 1].GetComponent<Renderer> ().bounds.size.x * 0.5f
-					+ road.GetComponent<Renderer> ().bounds.size.x * 0.5f;
-					road.transform.position = new Vector3 (_t, 0, 108.8f);
+					float _x = bgToRemove [bgToRemove.Count - 1].transform.position.x + bgToRemove [bgToRemove.Count - 1].GetComponent<Renderer> ().bounds.size.x * 0.5f
+					+ bg.GetComponent<Renderer> ().bounds.size.x * 0.5f;
+					bg.transform.position = new Vector3 (_x, 0, 108.8f);
 				}
 
-				bgRun = road ;
+				bgRun = bg ;
 			}
 		}
 
@@ -504,8 +504,8 @@ public class Player : MonoBehaviour
 				// Pieces are placed edge to edge. The new centre is the last piece's centre plus
 				// half of each length. For example, a 40-long piece at x=25 followed by a 30-long
 				// piece puts the new one at 25+20+15=60.
-				float pp = toRemove [toRemove.Count - 1].transform.position.x + toRemove [toRemove.Count - 1].GetComponent<RoadSection> ().getLength() * 0.5f;
-				road.transform.position = new Vector3 (pp + road.GetComponent<RoadSection> ().getLength() * 0.5f
+				float _lastEnd = toRemove [toRemove.Count - 1].transform.position.x + toRemove [toRemove.Count - 1].GetComponent<RoadSection> ().getLength() * 0.5f;
+				road.transform.position = new Vector3 (_lastEnd + road.GetComponent<RoadSection> ().getLength() * 0.5f
 					, 0, 107.243f);
 
 			}
@@ -755,20 +755,20 @@ public class Player : MonoBehaviour
 		} 
 		if( !m_frontWheelCollider.isGrounded && !m_backWheelCollider.isGrounded ) {
 
-			float _tt = 0;
+			float _tilt = 0;
 
 				if (rot > 2 && rot < 90) {
-					_tt = rot - 2;
-					if (_tt < 0) {
-						_tt = 0;
+					_tilt = rot - 2;
+					if (_tilt < 0) {
+						_tilt = 0;
 					}
-					transform.localRotation = Quaternion.Euler (_tt, 90, 0);
+					transform.localRotation = Quaternion.Euler (_tilt, 90, 0);
 				} else if (rot > 270 && rot < 358) {
-					_tt = rot + 2;
-					if (_tt > 360) {
-						_tt = 0;
+					_tilt = rot + 2;
+					if (_tilt > 360) {
+						_tilt = 0;
 					}
-					transform.localRotation = Quaternion.Euler (_tt, 90, 0);
+					transform.localRotation = Quaternion.Euler (_tilt, 90, 0);
 				}
 		}
 
@@ -902,8 +902,8 @@ public class Player : MonoBehaviour
 		_missile.transform.position = new Vector3 (transform.position.x + _dis, _y, transform.position.z);
 		// The warning height is taken from the rider's x, so the marker sits on screen even while
 		// the missile is off screen.
-		Vector3 v3=Camera.main.WorldToScreenPoint(new Vector3(transform.position.x, _y, transform.position.z));
-		m_uiLayer.addMissleWarning (v3.y, _missile);
+		Vector3 _screenPos=Camera.main.WorldToScreenPoint(new Vector3(transform.position.x, _y, transform.position.z));
+		m_uiLayer.addMissleWarning (_screenPos.y, _missile);
 		m_uiLayer.playeSound("1018");
 	}
 
@@ -917,21 +917,21 @@ public class Player : MonoBehaviour
 	void addRocketTransEffect()
 	{
 		m_uiLayer.playeSound ("1002");
-		GameObject _prePanle = (GameObject)Resources.Load("Prefabs/smoke_high");
-		GameObject panle = GameObject.Instantiate(_prePanle);
-		panle.transform.parent = transform.parent;
-		panle.transform.position = transform.position + new Vector3 (1.5f, 0, 0);
-		GameObject.Destroy(panle, 1.2f);
+		GameObject _preEffect = (GameObject)Resources.Load("Prefabs/smoke_high");
+		GameObject _effect = GameObject.Instantiate(_preEffect);
+		_effect.transform.parent = transform.parent;
+		_effect.transform.position = transform.position + new Vector3 (1.5f, 0, 0);
+		GameObject.Destroy(_effect, 1.2f);
 	}
 
 	void addPropEffect(GameObject coll)
 	{
 		m_uiLayer.playeSound ("1003");
-		GameObject _prePanle = (GameObject)Resources.Load("Prefabs/jifen_daoju");
-		GameObject panle = GameObject.Instantiate(_prePanle);
-		panle.transform.parent = coll.transform.parent;
-		panle.transform.position = coll.transform.position;
-		GameObject.Destroy(panle, 0.5f);
+		GameObject _preEffect = (GameObject)Resources.Load("Prefabs/jifen_daoju");
+		GameObject _effect = GameObject.Instantiate(_preEffect);
+		_effect.transform.parent = coll.transform.parent;
+		_effect.transform.position = coll.transform.position;
+		GameObject.Destroy(_effect, 0.5f);
 	}
 
 	/// <summary>
@@ -1027,8 +1027,8 @@ public class Player : MonoBehaviour
 					CancelInvoke ("resetMagnent");
 				} else {
 					magnent = true;
-					GameObject _prePanle = (GameObject)Resources.Load ("Prefabs/MagnentEffect");
-					magnentEffect = GameObject.Instantiate (_prePanle);
+					GameObject _preEffect = (GameObject)Resources.Load ("Prefabs/MagnentEffect");
+					magnentEffect = GameObject.Instantiate (_preEffect);
 					magnentEffect.transform.parent = transform;
 					magnentEffect.transform.localPosition = new Vector3 (0, 2.85f, 0);
 				}
@@ -1093,11 +1093,11 @@ public class Player : MonoBehaviour
 				return;
 			}
 			else {
-				GameObject _prePanle = (GameObject)Resources.Load("Prefabs/smoke_low");
-				GameObject panle = GameObject.Instantiate(_prePanle);
-				panle.transform.parent = coll.gameObject.transform.parent;
-				panle.transform.position = coll.gameObject.transform.position;
-				GameObject.Destroy(panle, 0.5f);
+				GameObject _preEffect = (GameObject)Resources.Load("Prefabs/smoke_low");
+				GameObject _effect = GameObject.Instantiate(_preEffect);
+				_effect.transform.parent = coll.gameObject.transform.parent;
+				_effect.transform.position = coll.gameObject.transform.position;
+				GameObject.Destroy(_effect, 0.5f);
 				Destroy (coll.gameObject);
 			}
 		}
@@ -1120,11 +1120,11 @@ public class Player : MonoBehaviour
 			}
 		}
 		m_uiLayer.playeSound ("1001");
-		GameObject _prePanle = (GameObject)Resources.Load("Prefabs/smoke_low");
-		GameObject panle = GameObject.Instantiate(_prePanle);
-		panle.transform.parent = coll.gameObject.transform.parent;
-		panle.transform.position = coll.gameObject.transform.position;
-		GameObject.Destroy(panle, 1.1f);
+		GameObject _preEffect = (GameObject)Resources.Load("Prefabs/smoke_low");
+		GameObject _effect = GameObject.Instantiate(_preEffect);
+		_effect.transform.parent = coll.gameObject.transform.parent;
+		_effect.transform.position = coll.gameObject.transform.position;
+		GameObject.Destroy(_effect, 1.1f);
 		// The obstacle is destroyed with a short delay, so the crash contact finishes first.
 		GameObject.Destroy (coll.gameObject, 0.1f );
 

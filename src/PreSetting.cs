@@ -363,7 +363,7 @@ public class PreSetting : MonoBehaviour
 
     //about fps
     public float updateInterval = 0.5F;
-    private GUIStyle bb = new GUIStyle();
+    private GUIStyle labelStyle = new GUIStyle();
 
     /// <summary>
     /// The FPS label is drawn only in the unlocked build.
@@ -372,9 +372,9 @@ public class PreSetting : MonoBehaviour
     {
         if (Global.In().unlockVersion)
         {
-            bb.fontSize = 40;
+            labelStyle.fontSize = 40;
 
-            GUI.Label(new Rect(100, 10, 200, 100), " " + fps.ToString("f2"), bb);
+            GUI.Label(new Rect(100, 10, 200, 100), " " + fps.ToString("f2"), labelStyle);
         }
     }
 }

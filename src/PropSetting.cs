@@ -63,13 +63,13 @@ public class PropSetting : MonoBehaviour {
 			}
 			initProperty ();
 			GameObject effect = (GameObject)Resources.Load ("Effects/Common/bike/jineng_shengji");
-			GameObject _e = GameObject.Instantiate (effect);
+			GameObject _effectNode = GameObject.Instantiate (effect);
 			// The effect is parented beside the shown player and removed after 1.5 s.
-			_e.transform.parent = players [playerSet.curShowPlayerId].transform.parent;
+			_effectNode.transform.parent = players [playerSet.curShowPlayerId].transform.parent;
 
-			_e.transform.position = players [playerSet.curShowPlayerId].transform.position;
+			_effectNode.transform.position = players [playerSet.curShowPlayerId].transform.position;
 
-			GameObject.Destroy (_e, 1.5f);
+			GameObject.Destroy (_effectNode, 1.5f);
 		}
 		else {
 			// Too few coins opens the coin shop instead.

@@ -12,7 +12,7 @@ public class SQLiteDemo : MonoBehaviour
 
 	private		SQLiteHelper	sql;
 
-	private		GUIStyle		bb = new GUIStyle();
+	private		GUIStyle		labelStyle = new GUIStyle();
 
 	private		string			logStr = string.Empty;
 
@@ -22,9 +22,9 @@ public class SQLiteDemo : MonoBehaviour
 
 	{	
 
-		bb.fontSize = 40;
+		labelStyle.fontSize = 40;
 
-		GUI.Label(new Rect(100, 200, 200, 100), logStr, bb); 
+		GUI.Label(new Rect(100, 200, 200, 100), logStr, labelStyle); 
 
 	}
 

@@ -16,8 +16,8 @@ public class Warning : MonoBehaviour {
 			// Takes the missile's height at the player's x and z, so the warning follows it
 			// vertically and keeps its own screen x.
 			Vector3 pos =	Camera.main.WorldToScreenPoint (new Vector3 (Player.Instance.transform.position.x, missile.transform.position.y, Player.Instance.transform.position.z));
-			Vector3 ss = gameObject.GetComponent<Image> ().rectTransform.position;
-			gameObject.GetComponent<Image> ().rectTransform.position = new Vector3 (ss.x, pos.y, 0);
+			Vector3 warnPos = gameObject.GetComponent<Image> ().rectTransform.position;
+			gameObject.GetComponent<Image> ().rectTransform.position = new Vector3 (warnPos.x, pos.y, 0);
 		}
 
 	}
