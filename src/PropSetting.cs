@@ -37,13 +37,13 @@ public class PropSetting : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Slot 2 prices come from coinUpGold, the others from propGold, both indexed by the current
+	/// The coin slot's prices come from coinUpGold, the others from propGold, both indexed by the current
 	/// level.
 	/// </summary>
 	public void upgrade(){
         int _lv = Global.In().propLevel[selectedBtn];
 		int _gold = Global.In().propGold[_lv];
-		if(selectedBtn==2){
+		if(selectedBtn==(int)Global.PropertyEnum.pCoin){
 			_gold=Global.In().coinUpGold[_lv];
 		}
 
@@ -51,11 +51,11 @@ public class PropSetting : MonoBehaviour {
             PreSetting.Instance.playeSound("1012");
 
             m_presetting.costCoin(_gold);
-			// Each slot has its own save key: 0 propLevel, 1 timeLevel, otherwise coinLevel.
+			// Each slot has its own save key: propLevel, timeLevel, otherwise coinLevel.
 			Global.In ().propLevel [selectedBtn] += 1;
-			if (selectedBtn == 0) {
+			if (selectedBtn == (int)Global.PropertyEnum.pProp) {
 				PlayerPrefs.SetInt("propLevel", Global.In().propLevel [selectedBtn]);
-			} else if (selectedBtn == 1) {
+			} else if (selectedBtn == (int)Global.PropertyEnum.pTime) {
 			
 				PlayerPrefs.SetInt("timeLevel", Global.In().propLevel [selectedBtn]);
 			} else {
@@ -113,8 +113,8 @@ public class PropSetting : MonoBehaviour {
 		int _lv = Global.In ().propLevel [selectedBtn];
 		int _maxLv = 10;
 		int _gold = 0;
-        // Slot 2 caps at level 4 and shows one of five coin images, one per level 0 to 4.
-        if (selectedBtn == 2)
+        // The coin slot caps at level 4 and shows one of five coin images, one per level 0 to 4.
+        if (selectedBtn == (int)Global.PropertyEnum.pCoin)
         {
             _maxLv = 4;
             for (int i = 0; i < 5; i++)
@@ -123,7 +123,7 @@ public class PropSetting : MonoBehaviour {
             }
 		}
 		if (_lv < _maxLv) {
-			if(selectedBtn==2){
+			if(selectedBtn==(int)Global.PropertyEnum.pCoin){
 				_gold=Global.In().coinUpGold[_lv];
 			}else{
 			_gold = Global.In ().propGold [_lv];
@@ -138,24 +138,24 @@ public class PropSetting : MonoBehaviour {
 			maxBtn.SetActive(true);
 			progress.setTargetValue (100);
 		}
-		if (selectedBtn == 0) {
+		if (selectedBtn == (int)Global.PropertyEnum.pProp) {
 			s_sp.SetActive(true);
-			// Slot 0 adds 0.2 per level, e.g. level 5 shows +1.
+			// The prop slot adds 0.2 per level, e.g. level 5 shows +1.
 			progress.setNum (_lv * 0.2f);
 			
 			propertyNum.text = "+" + (_lv * 0.2f).ToString ();
 			infoS.SetActive(true);
-		} else if (selectedBtn == 1) {
+		} else if (selectedBtn == (int)Global.PropertyEnum.pTime) {
 			s_sp.SetActive(true);
 			progress.setNum (_lv);
 			
 			propertyNum.text = "+" + (_lv).ToString ();
 			infoS.SetActive(true);
-		} else if (selectedBtn == 2) {
+		} else if (selectedBtn == (int)Global.PropertyEnum.pCoin) {
 			s_sp.SetActive(false);
 			progress.setTargetValue(_lv*100.0f / _maxLv);
 			
-			// Slot 2 shows its percentage, e.g. level 2 of 4 shows +50%.
+			// The coin slot shows its percentage, e.g. level 2 of 4 shows +50%.
 			propertyNum.text = "+" + (_lv*100.0f / _maxLv).ToString ()+"%";
 			infoS.SetActive(false);
 		}
