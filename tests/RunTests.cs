@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Section E: a run (J21-J26) and the rules it rests on.</summary>
+/// <summary>A run (J21-J26) and the rules it rests on.</summary>
 public class RunTests : GameTest
 {
     static Player P => Player.Instance;
